@@ -45,6 +45,7 @@ namespace DirectPrompt
         /// Help window, kept beside this form by DPFORM_Move and toggled with F1.
         /// </summary>
         Form2 a = new Form2();
+        System.Windows.Forms.Timer frameTimer = new System.Windows.Forms.Timer();
         int toggle = 1;
         int toggleDirection = -1;
         int loaded = 0;
@@ -137,15 +138,15 @@ namespace DirectPrompt
             return error;
         }
        /// <summary>
-       /// Paint is the render loop. It updates, draws, then invalidates so another paint follows at
-       /// once. The Opaque style set in the constructor stops Windows from erasing the background
-       /// between frames.
+       /// Paint is the render loop. It updates and draws, and frameTimer, started by Init, asks for
+       /// the next paint at once. A paint that invalidated itself would starve the other windows,
+       /// the file dialog and the timers under Mono's message loop. The Opaque style set in the
+       /// constructor stops Windows from erasing the background between frames.
        /// </summary>
        protected override void OnPaint(PaintEventArgs e)
         {
               updateScene();
               Render();
-              Invalidate();
         }
 
 
@@ -1158,6 +1159,9 @@ namespace DirectPrompt
             OnResetDevice(d3dDevice, null);
             // Key presses on the prompt screen go to the same key table as the control window.
             screen2.KeyDown += new System.Windows.Forms.KeyEventHandler(this.screen2_KeyDown);
+            frameTimer.Interval = 1;
+            frameTimer.Tick += delegate { Invalidate(); };
+            frameTimer.Start();
 
             ShowIcon = false;
         }
