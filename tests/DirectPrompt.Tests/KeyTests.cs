@@ -157,7 +157,7 @@ namespace DirectPrompt.Tests
         }
 
         [Fact]
-        public void MirrorAndInvert()
+        public void MirrorFlipsThePromptScreen()
         {
             using (Prompt p = Loaded())
             {
@@ -167,7 +167,14 @@ namespace DirectPrompt.Tests
                 Assert.Equal(normal.Replace("Normal", "Mirror"), p.Form.Text);
                 p.Key(Keys.F);
                 Assert.Equal(normal, p.Form.Text);
+            }
+        }
 
+        [Fact]
+        public void InvertSwapsTextAndBackground()
+        {
+            using (Prompt p = Loaded())
+            {
                 p.Key(Keys.I);
                 Assert.Equal(-1, p.Get<int>("invert"));
                 Assert.Equal(System.Drawing.Color.White, p.Get<System.Drawing.Color>("backColor"));
