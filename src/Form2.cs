@@ -47,5 +47,18 @@ namespace DirectPrompt
             Controls.Add(keys2);
             Controls.Add(keys1);
         }
+        /// <summary>
+        /// Mono drops the window manager's on-top state when the window is hidden, so each show
+        /// sets it again, keeping the TopMost that DPFORM gave.
+        /// </summary>
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            if (Visible && TopMost)
+            {
+                TopMost = false;
+                TopMost = true;
+            }
+        }
     }
 }
