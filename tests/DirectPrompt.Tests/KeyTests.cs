@@ -41,7 +41,7 @@ namespace DirectPrompt.Tests
                 Assert.Equal(8, p.Get<int>("currentLine"));
             }
         }
-    
+
         [Fact]
         public void CancelledDialogGivesNoFileOpened()
         {
