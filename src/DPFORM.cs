@@ -980,6 +980,7 @@ namespace DirectPrompt
 
             Device device = d3dDevice;
             currentLine = 0;
+            scrollVal = 0;
             line0 = 0;
             line1 = 1;
             line2 = 2;

@@ -142,9 +142,9 @@ namespace DirectPrompt.Tests
             using (Prompt p = Loaded())
             {
                 p.Key(Keys.X);
-                Assert.Equal(2, p.Get<int>("scrollVal"));
-                Assert.Equal(Enumerable.Range(16, 9), p.Slots());
-                Assert.Equal(24, p.Get<int>("currentLine"));
+                Assert.Equal(1, p.Get<int>("scrollVal"));
+                Assert.Equal(Enumerable.Range(8, 9), p.Slots());
+                Assert.Equal(16, p.Get<int>("currentLine"));
                 Assert.Equal(new float[] { 4.5f, 3.5f, 2.5f, 1.5f, 0.5f, -0.5f, -1.5f, -2.5f, -3.5f }, p.SlotY());
                 for (int i = 0; i < 10; i++)
                     p.Key(Keys.X);
@@ -221,6 +221,8 @@ namespace DirectPrompt.Tests
                 Assert.Equal(Enumerable.Range(0, 9), p.Slots());
                 Assert.Equal(8, p.Get<int>("currentLine"));
                 Assert.Equal(title, p.Form.Text);
+                p.Key(Keys.X);
+                Assert.Equal(Enumerable.Range(8, 9), p.Slots());
             }
         }
 
@@ -245,7 +247,7 @@ namespace DirectPrompt.Tests
             using (Prompt p = Loaded())
             {
                 p.Screen2Key(Keys.X);
-                Assert.Equal(2, p.Get<int>("scrollVal"));
+                Assert.Equal(1, p.Get<int>("scrollVal"));
                 p.Screen2Key(Keys.Escape);
                 Assert.True(p.Form.IsDisposed || !p.Form.Visible);
             }
