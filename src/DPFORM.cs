@@ -820,8 +820,8 @@ namespace DirectPrompt
                     if (loaded == 1)
                     {
                         // Speed is units per frame. Each press changes it by 0.0005, and Left
-                        // stops lowering it once it has gone below zero.
-                        if (scroll >= 0)
+                        // stops lowering it at zero.
+                        if (scroll > 0)
                             scroll = scroll - 0.0005f;
                     }
                     break;
@@ -1747,7 +1747,7 @@ namespace DirectPrompt
                 case System.Windows.Forms.Keys.Left:
                     if (loaded == 1)
                     {
-                        if (scroll >= 0)
+                        if (scroll > 0)
                             scroll = scroll - 0.0005f;
                     }
                     break;
