@@ -1168,18 +1168,19 @@ namespace DirectPrompt
         }
         /// <summary>
         /// Rebuilds the device, both swap chains, the camera, the lights and the splash text. Init
-        /// calls it directly once. It also ends up handling the device's own reset event.
+        /// calls it directly once. It also handles the reset event of each device it makes.
         /// </summary>
         public void OnResetDevice(object sender, EventArgs e)
         {
             Device dev = (Device)sender;
-            // The old swap chains and back buffers are released before new ones are made. Render
-            // always draws to view1Surface and view2Surface, so those must be replaced together
-            // with the chains.
+            // The old swap chains, back buffers and device are released before new ones are made.
+            // Render always draws to view1Surface and view2Surface, so those must be replaced
+            // together with the chains.
             view2Swap.Dispose();
             view1Swap.Dispose();
             view1Surface.Dispose();
             view2Surface.Dispose();
+            dev.Dispose();
             Caps caps = Manager.GetDeviceCaps(Manager.Adapters.Default.Adapter, DeviceType.Hardware);
             CreateFlags flags;
             if (caps.DeviceCaps.SupportsHardwareTransformAndLight)
@@ -1198,9 +1199,11 @@ namespace DirectPrompt
 
 
             // The device is recreated here rather than reused. dev is pointed at the new device so
-            // the render states, lights and projection below apply to the device that Render uses.
+            // the reset handler, render states, lights and projection below apply to the device
+            // that Render uses.
             this.d3dDevice = new Microsoft.DirectX.Direct3D.Device(0, DeviceType.Hardware, this, flags, new Microsoft.DirectX.Direct3D.PresentParameters[] { presentAttribs });
             dev = d3dDevice;
+            dev.DeviceReset += new System.EventHandler(this.OnResetDevice);
             Microsoft.DirectX.Direct3D.PresentParameters presentParams = new Microsoft.DirectX.Direct3D.PresentParameters();
             presentParams.AutoDepthStencilFormat = DepthFormat.D16;
             presentParams.BackBufferCount = 1;
@@ -1259,8 +1262,8 @@ namespace DirectPrompt
            
             dev.RenderState.Ambient = Color.Gray;
             // Meshes from a previous device are released before the splash meshes replace slots 0
-            // to 3. Slots 4 to 8 keep their disposed meshes until a file is loaded, and Render
-            // still tries to draw them inside its catch.
+            // to 3. Slots 4 to 8 and the marker are emptied, so Render skips them until rows fill
+            // them again.
             if (mesh3DText0 != null)
                 mesh3DText0.Dispose();
             if (mesh3DText1 != null)
@@ -1281,6 +1284,7 @@ namespace DirectPrompt
                 mesh3DText8.Dispose();
             if(triangle != null)
                 triangle.Dispose();
+            mesh3DText4 = mesh3DText5 = mesh3DText6 = mesh3DText7 = mesh3DText8 = triangle = null;
             
             currentFont = new System.Drawing.Font("Courier New", 10, System.Drawing.FontStyle.Bold);
           
@@ -1336,7 +1340,8 @@ namespace DirectPrompt
         /// <summary>
         /// Draws the same nine slots twice on the one device: first into the control window chain,
         /// then into the prompt screen chain. Any exception is caught so a lost device skips the
-        /// frame instead of stopping the paint loop.
+        /// frame instead of stopping the paint loop, and a scene it leaves open is ended, or every
+        /// later BeginScene would fail.
         /// </summary>
         private void Render()
         {
@@ -1344,12 +1349,14 @@ namespace DirectPrompt
             // the flag so the file dialog can stay in front.
             if (ontop == 1)
                 TopMost = true;
+            bool inScene = false;
             try
             {
 
                 d3dDevice.SetRenderTarget(0, view1Surface);
                 d3dDevice.Clear(ClearFlags.ZBuffer|ClearFlags.Target, backColor, 1.0f, 0);
                 d3dDevice.BeginScene();
+                inScene = true;
 
 
                 // The camera is shifted 5.25 units along x and 9 along z so that 20-column rows
@@ -1443,6 +1450,7 @@ namespace DirectPrompt
                 }
                 // Ending the scene
                 d3dDevice.EndScene();
+                inScene = false;
                 
                 // Present
                 view1Swap.Present();
@@ -1458,6 +1466,7 @@ namespace DirectPrompt
                       d3dDevice.SetRenderTarget(0, view2Surface);
                       d3dDevice.Clear(ClearFlags.ZBuffer | ClearFlags.Target, backColor, 1.0f, 0);
                       d3dDevice.BeginScene();
+                      inScene = true;
                       d3dDevice.Transform.View = Microsoft.DirectX.Matrix.RotationYawPitchRoll(Geometry.DegreeToRadian(yaw), Geometry.DegreeToRadian(0.0f), 0.0f) *
                                                  Microsoft.DirectX.Matrix.Translation(5.25f * flip, 0.0f, 9.0f);
 
@@ -1553,12 +1562,15 @@ namespace DirectPrompt
                 }
                 // Ending the scene
                 d3dDevice.EndScene();
+                inScene = false;
 
                 // Present
                 view2Swap.Present();
             }
             catch
             {
+                if (inScene)
+                    d3dDevice.EndScene();
                 Console.WriteLine("error2");
             }
 

@@ -301,7 +301,7 @@ namespace Microsoft.DirectX.Direct3D
         }
     }
 
-    public class Device
+    public class Device : IDisposable
     {
         internal Surface Target;
         internal bool InScene;
@@ -343,6 +343,13 @@ namespace Microsoft.DirectX.Direct3D
         public void EndScene()
         {
             InScene = false;
+        }
+
+        /// <summary>
+        /// The device holds nothing that needs releasing here.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 
@@ -415,6 +422,8 @@ namespace Microsoft.DirectX.Direct3D
         /// </summary>
         public void DrawSubset(int attributeId)
         {
+            if (path == null)
+                throw new ObjectDisposedException("Mesh");
             if (!device.InScene)
                 return;
             Bitmap target = device.Target.Bitmap;
@@ -447,7 +456,9 @@ namespace Microsoft.DirectX.Direct3D
 
         public void Dispose()
         {
-            path.Dispose();
+            if (path != null)
+                path.Dispose();
+            path = null;
         }
     }
 }

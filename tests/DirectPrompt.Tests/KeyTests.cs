@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using Microsoft.DirectX.Direct3D;
 using Xunit;
 
 namespace DirectPrompt.Tests
@@ -223,6 +225,28 @@ namespace DirectPrompt.Tests
                 Assert.Equal(title, p.Form.Text);
                 p.Key(Keys.X);
                 Assert.Equal(Enumerable.Range(8, 9), p.Slots());
+            }
+        }
+
+        [Fact]
+        public void DeviceResetRebuildsTheScreens()
+        {
+            using (Prompt p = Loaded())
+            {
+                // Raised as Direct3D raises it once the device is reset.
+                Device first = p.Get<Device>("d3dDevice");
+                SwapChain chain = p.Get<SwapChain>("view2Swap");
+                EventHandler reset = (EventHandler)typeof(Device).GetField("DeviceReset", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(first);
+                reset(first, EventArgs.Empty);
+                Assert.NotSame(first, p.Get<Device>("d3dDevice"));
+                Assert.NotSame(chain, p.Get<SwapChain>("view2Swap"));
+
+                TextWriter console = Console.Out;
+                StringWriter log = new StringWriter();
+                Console.SetOut(log);
+                p.Call("Render");
+                Console.SetOut(console);
+                Assert.Equal("", log.ToString());
             }
         }
 
