@@ -202,14 +202,23 @@ namespace DirectPrompt
             currentLine = 8 + (8 * scrollVal);
             // TextFromFont is given a deviation of 100000 and an extrusion of 0.0001, which gives
             // near-flat text with coarse outline segments.
+            releaseMesh(ref mesh3DText0);
             mesh3DText0 = Mesh.TextFromFont(device, currentFont, textLine[line0], 100000, 0.0001f);
+            releaseMesh(ref mesh3DText1);
             mesh3DText1 = Mesh.TextFromFont(device, currentFont, textLine[line1], 100000, 0.0001f);
+            releaseMesh(ref mesh3DText2);
             mesh3DText2 = Mesh.TextFromFont(device, currentFont, textLine[line2], 100000, 0.0001f);
+            releaseMesh(ref mesh3DText3);
             mesh3DText3 = Mesh.TextFromFont(device, currentFont, textLine[line3], 100000, 0.0001f);
+            releaseMesh(ref mesh3DText4);
             mesh3DText4 = Mesh.TextFromFont(device, currentFont, textLine[line4], 100000, 0.0001f);
+            releaseMesh(ref mesh3DText5);
             mesh3DText5 = Mesh.TextFromFont(device, currentFont, textLine[line5], 100000, 0.0001f);
+            releaseMesh(ref mesh3DText6);
             mesh3DText6 = Mesh.TextFromFont(device, currentFont, textLine[line6], 100000, 0.0001f);
+            releaseMesh(ref mesh3DText7);
             mesh3DText7 = Mesh.TextFromFont(device, currentFont, textLine[line7], 100000, 0.0001f);
+            releaseMesh(ref mesh3DText8);
             mesh3DText8 = Mesh.TextFromFont(device, currentFont, textLine[line8], 100000, 0.0001f);
         }        
 
@@ -421,6 +430,7 @@ namespace DirectPrompt
                     if (currentLine >= 0)
                     {
                         line0 = currentLine;
+                        releaseMesh(ref mesh3DText0);
                         mesh3DText0 = Mesh.TextFromFont(device, currentFont, textLine[line0], 100000, 0.0001f);
                         t0 = -4.5f;
                     }
@@ -431,6 +441,7 @@ namespace DirectPrompt
                     if (currentLine >= 0)
                     {
                         line1 = currentLine;
+                        releaseMesh(ref mesh3DText1);
                         mesh3DText1 = Mesh.TextFromFont(device, currentFont, textLine[line1], 100000, 0.0001f);
                         t1 = -4.5f;
                     }
@@ -441,6 +452,7 @@ namespace DirectPrompt
                     if (currentLine >= 0)
                     {
                         line2 = currentLine;
+                        releaseMesh(ref mesh3DText2);
                         mesh3DText2 = Mesh.TextFromFont(device, currentFont, textLine[line2], 100000, 0.0001f);
                         t2 = -4.5f;
                     }
@@ -451,6 +463,7 @@ namespace DirectPrompt
                     if (currentLine >= 0)
                     {
                         line3 = currentLine;
+                        releaseMesh(ref mesh3DText3);
                         mesh3DText3 = Mesh.TextFromFont(device, currentFont, textLine[line3], 100000, 0.0001f);
                         t3 = -4.5f;
                     }
@@ -461,6 +474,7 @@ namespace DirectPrompt
                     if (currentLine >= 0)
                     {
                         line4 = currentLine;
+                        releaseMesh(ref mesh3DText4);
                         mesh3DText4 = Mesh.TextFromFont(device, currentFont, textLine[line4], 100000, 0.0001f);
                         t4 = -4.5f;
                     }
@@ -471,6 +485,7 @@ namespace DirectPrompt
                     if (currentLine >= 0)
                     {
                         line5 = currentLine;
+                        releaseMesh(ref mesh3DText5);
                         mesh3DText5 = Mesh.TextFromFont(device, currentFont, textLine[line5], 100000, 0.0001f);
                         t5 = -4.5f;
                     }
@@ -481,6 +496,7 @@ namespace DirectPrompt
                     if (currentLine >= 0)
                     {
                         line6 = currentLine;
+                        releaseMesh(ref mesh3DText6);
                         mesh3DText6 = Mesh.TextFromFont(device, currentFont, textLine[line6], 100000, 0.0001f);
                         t6 = -4.5f;
                     }
@@ -491,6 +507,7 @@ namespace DirectPrompt
                     if (currentLine >= 0)
                     {
                         line7 = currentLine;
+                        releaseMesh(ref mesh3DText7);
                         mesh3DText7 = Mesh.TextFromFont(device, currentFont, textLine[line7], 100000, 0.0001f);
                         t7 = -4.5f;
                     }
@@ -501,6 +518,7 @@ namespace DirectPrompt
                     if (currentLine >= 0)
                     {
                         line8 = currentLine;
+                        releaseMesh(ref mesh3DText8);
                         mesh3DText8 = Mesh.TextFromFont(device, currentFont, textLine[line8], 100000, 0.0001f);
                         t8 = -4.5f;
                     }
@@ -547,6 +565,7 @@ namespace DirectPrompt
                     if (currentLine - offset >= 0)
                     {
                         line0 = currentLine - offset;
+                        releaseMesh(ref mesh3DText0);
                         mesh3DText0 = Mesh.TextFromFont(device, currentFont, textLine[line0], 100000, 0.0001f);
                         t0 = 4.5f;
                     }
@@ -557,6 +576,7 @@ namespace DirectPrompt
                     if (currentLine - offset >= 0)
                     {
                         line1 = currentLine - offset;
+                        releaseMesh(ref mesh3DText1);
                         mesh3DText1 = Mesh.TextFromFont(device, currentFont, textLine[line1], 100000, 0.0001f);
                         t1 = 4.5f;
                     }
@@ -567,6 +587,7 @@ namespace DirectPrompt
                     if (currentLine - offset >= 0)
                     {
                         line2 = currentLine - offset;
+                        releaseMesh(ref mesh3DText2);
                         mesh3DText2 = Mesh.TextFromFont(device, currentFont, textLine[line2], 100000, 0.0001f);
                         t2 = 4.5f;
                     }
@@ -577,6 +598,7 @@ namespace DirectPrompt
                     if (currentLine - offset >= 0)
                     {
                         line3 = currentLine - offset;
+                        releaseMesh(ref mesh3DText3);
                         mesh3DText3 = Mesh.TextFromFont(device, currentFont, textLine[line3], 100000, 0.0001f);
                         t3 = 4.5f;
                     }
@@ -587,6 +609,7 @@ namespace DirectPrompt
                     if (currentLine - offset >= 0)
                     {
                         line4 = currentLine - offset;
+                        releaseMesh(ref mesh3DText4);
                         mesh3DText4 = Mesh.TextFromFont(device, currentFont, textLine[line4], 100000, 0.0001f);
                         t4 = 4.5f;
                     }
@@ -597,6 +620,7 @@ namespace DirectPrompt
                     if (currentLine - offset >= 0)
                     {
                         line5 = currentLine - offset;
+                        releaseMesh(ref mesh3DText5);
                         mesh3DText5 = Mesh.TextFromFont(device, currentFont, textLine[line5], 100000, 0.0001f);
                         t5 = 4.5f;
                     }
@@ -607,6 +631,7 @@ namespace DirectPrompt
                     if (currentLine - offset >= 0)
                     {
                         line6 = currentLine - offset;
+                        releaseMesh(ref mesh3DText6);
                         mesh3DText6 = Mesh.TextFromFont(device, currentFont, textLine[line6], 100000, 0.0001f);
                         t6 = 4.5f;
                     }
@@ -617,6 +642,7 @@ namespace DirectPrompt
                     if (currentLine - offset >= 0)
                     {
                         line7 = currentLine - offset;
+                        releaseMesh(ref mesh3DText7);
                         mesh3DText7 = Mesh.TextFromFont(device, currentFont, textLine[line7], 100000, 0.0001f);
                         t7 = 4.5f;
                     }
@@ -627,6 +653,7 @@ namespace DirectPrompt
                     if (currentLine - offset >= 0)
                     {
                         line8 = currentLine - offset;
+                        releaseMesh(ref mesh3DText8);
                         mesh3DText8 = Mesh.TextFromFont(device, currentFont, textLine[line8], 100000, 0.0001f);
                         t8 = 4.5f;
                     }
@@ -683,17 +710,26 @@ namespace DirectPrompt
             string s6 = textLine[line6];
             string s7 = textLine[line7];
             string s8 = textLine[line8];
-          // Any failure building a mesh is swallowed and logged to the console. The slots keep
-          // whatever meshes were built before the throw.
+          // Any failure building a mesh is swallowed and logged to the console. The slot that
+          // failed is left empty, and the slots after it keep their old meshes.
           try{
+            releaseMesh(ref mesh3DText0);
             mesh3DText0 = Mesh.TextFromFont(device, currentFont, s0, 100000, 0.0001f);
+            releaseMesh(ref mesh3DText1);
             mesh3DText1 = Mesh.TextFromFont(device, currentFont, s1, 100000, 0.0001f);
+            releaseMesh(ref mesh3DText2);
             mesh3DText2 = Mesh.TextFromFont(device, currentFont, s2, 100000, 0.0001f);
+            releaseMesh(ref mesh3DText3);
             mesh3DText3 = Mesh.TextFromFont(device, currentFont, s3, 100000, 0.0001f);
+            releaseMesh(ref mesh3DText4);
             mesh3DText4 = Mesh.TextFromFont(device, currentFont, s4, 100000, 0.0001f);
+            releaseMesh(ref mesh3DText5);
             mesh3DText5 = Mesh.TextFromFont(device, currentFont, s5, 100000, 0.0001f);
+            releaseMesh(ref mesh3DText6);
             mesh3DText6 = Mesh.TextFromFont(device, currentFont, s6, 100000, 0.0001f);
+            releaseMesh(ref mesh3DText7);
             mesh3DText7 = Mesh.TextFromFont(device, currentFont, s7, 100000, 0.0001f);
+            releaseMesh(ref mesh3DText8);
             mesh3DText8 = Mesh.TextFromFont(device, currentFont, s8, 100000, 0.0001f);
            }
           catch
@@ -992,17 +1028,27 @@ namespace DirectPrompt
             line8 = 8;
             // Deviation here is 1000000, ten times the value used elsewhere, so these first rows
             // are built even coarser than later rows.
+            releaseMesh(ref mesh3DText0);
             mesh3DText0 = Mesh.TextFromFont(device, currentFont, textLine[0], 1000000, 0.0001f);
+            releaseMesh(ref mesh3DText1);
             mesh3DText1 = Mesh.TextFromFont(device, currentFont, textLine[1], 1000000, 0.0001f);
+            releaseMesh(ref mesh3DText2);
             mesh3DText2 = Mesh.TextFromFont(device, currentFont, textLine[2], 1000000, 0.0001f);
+            releaseMesh(ref mesh3DText3);
             mesh3DText3 = Mesh.TextFromFont(device, currentFont, textLine[3], 1000000, 0.0001f);
+            releaseMesh(ref mesh3DText4);
             mesh3DText4 = Mesh.TextFromFont(device, currentFont, textLine[4], 1000000, 0.0001f);
+            releaseMesh(ref mesh3DText5);
             mesh3DText5 = Mesh.TextFromFont(device, currentFont, textLine[5], 1000000, 0.0001f);
+            releaseMesh(ref mesh3DText6);
             mesh3DText6 = Mesh.TextFromFont(device, currentFont, textLine[6], 1000000, 0.0001f);
+            releaseMesh(ref mesh3DText7);
             mesh3DText7 = Mesh.TextFromFont(device, currentFont, textLine[7], 1000000, 0.0001f);
+            releaseMesh(ref mesh3DText8);
             mesh3DText8 = Mesh.TextFromFont(device, currentFont, textLine[8], 1000000, 0.0001f);
             // The triangle drawn beside the text is a single three-sided polygon of length 1, used
             // as a line marker.
+            releaseMesh(ref triangle);
             triangle = Mesh.Polygon(device, 1, 3);
             // currentLine ends at 8, the row in the lowest slot, which matches what updateScene
             // expects when it refills slots.
@@ -1051,6 +1097,16 @@ namespace DirectPrompt
             a.Refresh();
         }
         
+        /// <summary>
+        /// Releases the mesh a slot holds and empties the slot, before it is given a new one.
+        /// </summary>
+        private static void releaseMesh(ref Mesh mesh)
+        {
+            if (mesh != null)
+                mesh.Dispose();
+            mesh = null;
+        }
+
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);

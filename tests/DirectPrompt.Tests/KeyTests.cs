@@ -87,10 +87,12 @@ namespace DirectPrompt.Tests
                     p.Key(Keys.Right);
 
                 p.Key(Keys.Up);
+                Mesh row0 = p.Get<Mesh>("mesh3DText0");
                 p.Call("updateScene");
                 Assert.Equal(9, p.Get<int>("currentLine"));
                 Assert.Equal(9, p.Get<int>("line0"));
                 Assert.Equal(-4.5f, p.SlotY()[0]);
+                Assert.Throws<ObjectDisposedException>(() => row0.DrawSubset(0));
 
                 int endline = p.Get<int>("endline");
                 Run(p, () => p.Get<int>("currentLine") >= endline);
