@@ -44,7 +44,7 @@ namespace DirectPrompt
         /// <summary>
         /// Help window, kept beside this form by DPFORM_Move and toggled with F1.
         /// </summary>
-        Form2 a = new Form2();
+        Form2 helpWindow = new Form2();
         System.Windows.Forms.Timer frameTimer = new System.Windows.Forms.Timer();
         int toggle = 1;
         int toggleDirection = -1;
@@ -105,16 +105,16 @@ namespace DirectPrompt
             validate();
         }
         /// <summary>
-        /// Keeps help window a docked to the right edge of the control window with the same top and
+        /// Keeps the help window docked to the right edge of the control window with the same top and
         /// height. Every move also shows it again.
         /// </summary>
         private void DPFORM_Move(object sender, System.EventArgs e)
         {
-            a.Visible = true;
-            a.TopMost = true;
-            a.Top = this.Top;
-            a.Height = this.Height;
-            a.Left = (this.Location.X + this.Width);
+            helpWindow.Visible = true;
+            helpWindow.TopMost = true;
+            helpWindow.Top = this.Top;
+            helpWindow.Height = this.Height;
+            helpWindow.Left = (this.Location.X + this.Width);
         }
         /// <summary>
         /// Returns 1 when the default adapter's hardware device caps cannot be read. Main then
@@ -782,18 +782,18 @@ namespace DirectPrompt
                     Close();
                     break;
                 case System.Windows.Forms.Keys.F1:
-                    if (a.Visible == false)
+                    if (helpWindow.Visible == false)
                     {
                         ontop = 1;
                         screen2.TopMost = true;
-                        a.Visible = true;
-                        a.Top = this.Top;
-                        a.Height = this.Height;
-                        a.Left = (this.Location.X + this.Width);
+                        helpWindow.Visible = true;
+                        helpWindow.Top = this.Top;
+                        helpWindow.Height = this.Height;
+                        helpWindow.Left = (this.Location.X + this.Width);
                     }
                     else
                     {
-                        a.Visible = false;
+                        helpWindow.Visible = false;
                     }
                     break;
                 case System.Windows.Forms.Keys.H:
@@ -809,7 +809,7 @@ namespace DirectPrompt
                     {
                         ontop = 0;
                         screen2.TopMost = true;
-                        a.Visible = false;
+                        helpWindow.Visible = false;
                     }
                     break;
                 case System.Windows.Forms.Keys.L:
@@ -1094,7 +1094,7 @@ namespace DirectPrompt
             {
                 theFileName = theFileName.Substring(0, 10);
             }
-            a.Refresh();
+            helpWindow.Refresh();
         }
         
         /// <summary>
@@ -1749,18 +1749,18 @@ namespace DirectPrompt
                     Close();
                     break;
                 case System.Windows.Forms.Keys.F1:
-                    if (a.Visible == false)
+                    if (helpWindow.Visible == false)
                     {
                         ontop = 1;
                         screen2.TopMost = true;
-                        a.Visible = true;
-                        a.Top = this.Top;
-                        a.Height = this.Height;
-                        a.Left = (this.Location.X + this.Width);
+                        helpWindow.Visible = true;
+                        helpWindow.Top = this.Top;
+                        helpWindow.Height = this.Height;
+                        helpWindow.Left = (this.Location.X + this.Width);
                     }
                     else
                     {
-                        a.Visible = false;
+                        helpWindow.Visible = false;
                     }
                     break;
                 case System.Windows.Forms.Keys.H:
@@ -1773,7 +1773,7 @@ namespace DirectPrompt
                     {
                         ontop = 0;
                         screen2.TopMost = true;
-                        a.Visible = false;
+                        helpWindow.Visible = false;
                     }
                     break;
                 case System.Windows.Forms.Keys.L:

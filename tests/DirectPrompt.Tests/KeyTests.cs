@@ -194,7 +194,7 @@ namespace DirectPrompt.Tests
         {
             using (Prompt p = new Prompt())
             {
-                Form help = p.Get<Form>("a");
+                Form help = p.Get<Form>("helpWindow");
                 p.Key(Keys.H);
                 Assert.Equal(0, p.Get<int>("ontop"));
                 Assert.False(help.Visible);
