@@ -23,7 +23,7 @@ namespace DirectPrompt
         int valid = 0;
         int scrollVal = 1;
         int offset = 8;
-        OpenFileDialog d;
+        OpenFileDialog fileDialog;
         private string[] textLine;
         private string[] textLineL;
         private string[] textLineC;
@@ -50,7 +50,7 @@ namespace DirectPrompt
         int toggleDirection = -1;
         int loaded = 0;
         int direction = -1;
-        string s;
+        string fileText;
         Material textMaterial;
         Microsoft.DirectX.Matrix object0 = Microsoft.DirectX.Matrix.Identity;
         Microsoft.DirectX.Matrix object1 = Microsoft.DirectX.Matrix.Identity;
@@ -241,7 +241,7 @@ namespace DirectPrompt
             splitOnThese[1] = '\n';
             // Carriage returns and line feeds both split, and empty entries are dropped, so blank
             // lines in the file produce no rows and CRLF endings do not double the rows.
-            string[] lines = s.Split(splitOnThese, StringSplitOptions.RemoveEmptyEntries);
+            string[] lines = fileText.Split(splitOnThese, StringSplitOptions.RemoveEmptyEntries);
             int i, j;
             int l = 0;
             int k = 0;
@@ -1055,26 +1055,26 @@ namespace DirectPrompt
             currentLine = 8;
         }
         /// <summary>
-        /// Reads the chosen text file into s. If the dialog is cancelled or the read fails, s stays
-        /// "No File Opened" and the name stays empty. loaded is still set, so that message becomes
-        /// the script.
+        /// Reads the chosen text file into fileText. If the dialog is cancelled or the read fails,
+        /// fileText stays "No File Opened" and the name stays empty. loaded is still set, so that
+        /// message becomes the script.
         /// </summary>
         private void Open()
         {
-            d = new OpenFileDialog();
-            d.Filter = "Text File (*.TXT)|*.TXT";
-            d.Multiselect = false;
-            d.Title = "Text File Select";
-            d.ShowDialog();
+            fileDialog = new OpenFileDialog();
+            fileDialog.Filter = "Text File (*.TXT)|*.TXT";
+            fileDialog.Multiselect = false;
+            fileDialog.Title = "Text File Select";
+            fileDialog.ShowDialog();
 
-            s = "No File Opened";
+            fileText = "No File Opened";
             theFileName = "";
             try
             {
-              FileStream f0 = new FileStream(d.FileName, FileMode.Open, FileAccess.Read);
-              theFileName = d.FileName;
+              FileStream f0 = new FileStream(fileDialog.FileName, FileMode.Open, FileAccess.Read);
+              theFileName = fileDialog.FileName;
               StreamReader sr = new StreamReader(f0);
-              s = sr.ReadToEnd();
+              fileText = sr.ReadToEnd();
               sr.Close();
               f0.Close();
             }
