@@ -189,7 +189,6 @@ namespace DirectPrompt
             int x = 8 * scrollVal;
             line0 = x;
             line1 = 1 + x;
-            line1 = 1 + x;
             line2 = 2 + x;
             line3 = 3 + x;
             line4 = 4 + x;
@@ -263,7 +262,7 @@ namespace DirectPrompt
                 stringLength = lines[i].Length;
                 // Example: a 45-character line gives divides = 2 and remainder = 5, so rows
                 // "0-19", "20-39" and "40-44".
-                divides = (int)(stringLength / 20);
+                divides = stringLength / 20;
                 remainder = stringLength % 20;
                 int k0 = 0;
 
@@ -311,7 +310,6 @@ namespace DirectPrompt
             // index.
             line = l;
             textLine[line] = "        ***          ";
-            k = 1;
             // Forty "." rows follow the end marker so the nine slots can keep drawing past the
             // text while the last lines scroll up.
             for (k = 1; k < 40; k++)
@@ -326,23 +324,20 @@ namespace DirectPrompt
             textLineL = new string[endline + 1000];
             textLineC = new string[endline + 1000];
             textLineR = new string[endline + 1000];
-            k = 0;
             for (k = 0; k < endline + 40; k++)
             {
               textLineL[k] = textLine[k];
               textLineC[k] = textLine[k];
               textLineR[k] = textLine[k];
             }
-            k = 0;
             for (k = 0; k < line; k++)
             {
                 string s0 = textLine[k];
                 // Centring pads the left by half the free width of a 20-column row, rounded down
                 // by integer division. Example: "abc" has 17 spare columns, 17 / 2 = 8, so it is
                 // padded to 11 characters.
-                textLineC[k] = s0.PadLeft((int)Math.Round((double)(20 - s0.Length)) / 2 + s0.Length);
+                textLineC[k] = s0.PadLeft((20 - s0.Length) / 2 + s0.Length);
             }
-            k = 0;
             for (k = 0; k < line; k++)
             {
                 string s0 = textLine[k];
@@ -1292,7 +1287,7 @@ namespace DirectPrompt
 
 
             // Turn on the zbuffer
-            dev.Transform.Projection = Microsoft.DirectX.Matrix.PerspectiveFovLH(Geometry.DegreeToRadian(45.0f), (float)ClientSize.Width / (float)ClientSize.Height, 0.1f, 100.0f);
+            dev.Transform.Projection = Microsoft.DirectX.Matrix.PerspectiveFovLH(Geometry.DegreeToRadian(45.0f), (float)ClientSize.Width / ClientSize.Height, 0.1f, 100.0f);
             dev.RenderState.ZBufferEnable = true;
 
             // Turn on lights
