@@ -160,31 +160,31 @@ namespace DirectPrompt
             Device device = d3dDevice;
             float maxT = 4.5f;
             object0.M41 = 0.0f;           
-            object0.M42 = maxT + 0.0f;
+            object0.M42 = maxT;
             object0.M43 = 0.0f;
             object1.M41 = 0.0f;
-            object1.M42 = maxT + (-1.0f);
+            object1.M42 = maxT - 1.0f;
             object1.M43 = 0.0f;
             object2.M41 = 0.0f;
-            object2.M42 = maxT + (-2.0f);
+            object2.M42 = maxT - 2.0f;
             object2.M43 = 0.0f;
             object3.M41 = 0.0f;
-            object3.M42 = maxT + (-3.0f);
+            object3.M42 = maxT - 3.0f;
             object3.M43 = 0.0f;
             object4.M41 = 0.0f;
-            object4.M42 = maxT + (-4.0f);
+            object4.M42 = maxT - 4.0f;
             object4.M43 = 0.0f;
             object5.M41 = 0.0f;
-            object5.M42 = maxT + (-5.0f);
+            object5.M42 = maxT - 5.0f;
             object5.M43 = 0.0f;
             object6.M41 = 0.0f;
-            object6.M42 = maxT + (-6.0f);
+            object6.M42 = maxT - 6.0f;
             object6.M43 = 0.0f;
             object7.M41 = 0.0f;
-            object7.M42 = maxT + (-7.0f);
+            object7.M42 = maxT - 7.0f;
             object7.M43 = 0.0f;
             object8.M41 = 0.0f;
-            object8.M42 = maxT + (-8.0f);
+            object8.M42 = maxT - 8.0f;
             object8.M43 = 0.0f;
             int x = 8 * scrollVal;
             line0 = x;
@@ -362,17 +362,6 @@ namespace DirectPrompt
 
 
 
-            // The x values stay zero and are written into the depth entry M43, so every slot is
-            // drawn at depth 0.
-            float x0 = 0.0f;            
-            float x1 = 0.0f;
-            float x2 = 0.0f;
-            float x3 = 0.0f;
-            float x4 = 0.0f;
-            float x5 = 0.0f;
-            float x6 = 0.0f;
-            float x7 = 0.0f;
-            float x8 = 0.0f;
             float t0 = 0.0f;
             float t1 = 0.0f;
             float t2 = 0.0f;
@@ -520,31 +509,31 @@ namespace DirectPrompt
                 }
                 object0.M41 = 0.0f;
                 object0.M42 = t0;
-                object0.M43 = -x0;
+                object0.M43 = 0.0f;
                 object1.M41 = 0.0f;
                 object1.M42 = t1;
-                object1.M43 = -x1;
+                object1.M43 = 0.0f;
                 object2.M41 = 0.0f;
                 object2.M42 = t2;
-                object2.M43 = -x2;
+                object2.M43 = 0.0f;
                 object3.M41 = 0.0f;
                 object3.M42 = t3;
-                object3.M43 = -x3;
+                object3.M43 = 0.0f;
                 object4.M41 = 0.0f;
                 object4.M42 = t4;
-                object4.M43 = -x4;
+                object4.M43 = 0.0f;
                 object5.M41 = 0.0f;
                 object5.M42 = t5;
-                object5.M43 = -x5;
+                object5.M43 = 0.0f;
                 object6.M41 = 0.0f;
                 object6.M42 = t6;
-                object6.M43 = -x6;
+                object6.M43 = 0.0f;
                 object7.M41 = 0.0f;
                 object7.M42 = t7;
-                object7.M43 = -x7;
+                object7.M43 = 0.0f;
                 object8.M41 = 0.0f;
                 object8.M42 = t8;
-                object8.M43 = -x8;
+                object8.M43 = 0.0f;
             }
             // Downward scrolling refills a slot leaving the bottom with the row eight above
             // currentLine, so currentLine keeps meaning the row in the lowest slot. It stops once
@@ -655,31 +644,31 @@ namespace DirectPrompt
                 }
                 object0.M41 = 0.0f;
                 object0.M42 = t0;
-                object0.M43 = -x0;
+                object0.M43 = 0.0f;
                 object1.M41 = 0.0f;
                 object1.M42 = t1;
-                object1.M43 = -x1;
+                object1.M43 = 0.0f;
                 object2.M41 = 0.0f;
                 object2.M42 = t2;
-                object2.M43 = -x2;
+                object2.M43 = 0.0f;
                 object3.M41 = 0.0f;
                 object3.M42 = t3;
-                object3.M43 = -x3;
+                object3.M43 = 0.0f;
                 object4.M41 = 0.0f;
                 object4.M42 = t4;
-                object4.M43 = -x4;
+                object4.M43 = 0.0f;
                 object5.M41 = 0.0f;
                 object5.M42 = t5;
-                object5.M43 = -x5;
+                object5.M43 = 0.0f;
                 object6.M41 = 0.0f;
                 object6.M42 = t6;
-                object6.M43 = -x6;
+                object6.M43 = 0.0f;
                 object7.M41 = 0.0f;
                 object7.M42 = t7;
-                object7.M43 = -x7;
+                object7.M43 = 0.0f;
                 object8.M41 = 0.0f;
                 object8.M42 = t8;
-                object8.M43 = -x8;
+                object8.M43 = 0.0f;
             }
         }
 
@@ -981,31 +970,31 @@ namespace DirectPrompt
             float maxT = 4.5f;
 
             object0.M41 = 0.0f;
-            object0.M42 = maxT + 0.0f;
+            object0.M42 = maxT;
             object0.M43 = 0.0f;
             object1.M41 = 0.0f;
-            object1.M42 = maxT + (-1.0f);
+            object1.M42 = maxT - 1.0f;
             object1.M43 = 0.0f;
             object2.M41 = 0.0f;
-            object2.M42 = maxT + (-2.0f);
+            object2.M42 = maxT - 2.0f;
             object2.M43 = 0.0f;
             object3.M41 = 0.0f;
-            object3.M42 = maxT + (-3.0f);
+            object3.M42 = maxT - 3.0f;
             object3.M43 = 0.0f;
             object4.M41 = 0.0f;
-            object4.M42 = maxT + (-4.0f);
+            object4.M42 = maxT - 4.0f;
             object4.M43 = 0.0f;
             object5.M41 = 0.0f;
-            object5.M42 = maxT + (-5.0f);
+            object5.M42 = maxT - 5.0f;
             object5.M43 = 0.0f;
             object6.M41 = 0.0f;
-            object6.M42 = maxT + (-6.0f);
+            object6.M42 = maxT - 6.0f;
             object6.M43 = 0.0f;
             object7.M41 = 0.0f;
-            object7.M42 = maxT + (-7.0f);
+            object7.M42 = maxT - 7.0f;
             object7.M43 = 0.0f;
             object8.M41 = 0.0f;
-            object8.M42 = maxT + (-8.0f);
+            object8.M42 = maxT - 8.0f;
             object8.M43 = 0.0f;
 
 
@@ -1354,31 +1343,31 @@ namespace DirectPrompt
             float maxT = 0;
             // Now we must move the textMesh into the correct place in the scene
             object0.M41 = 0.0f;
-            object0.M42 = maxT + 0.0f;
+            object0.M42 = maxT;
             object0.M43 = 0.0f;
             object1.M41 = 0.0f;
-            object1.M42 = maxT + (-1.0f);
+            object1.M42 = maxT - 1.0f;
             object1.M43 = 0.0f;
             object2.M41 = 0.0f;
-            object2.M42 = maxT + (-2.0f);
+            object2.M42 = maxT - 2.0f;
             object2.M43 = 0.0f;
             object3.M41 = 0.0f;
-            object3.M42 = maxT + (-3.0f);
+            object3.M42 = maxT - 3.0f;
             object3.M43 = 0.0f;
             object4.M41 = 0.0f;
-            object4.M42 = maxT + (-4.0f);
+            object4.M42 = maxT - 4.0f;
             object4.M43 = 0.0f;
             object5.M41 = 0.0f;
-            object5.M42 = maxT + (-5.0f);
+            object5.M42 = maxT - 5.0f;
             object5.M43 = 0.0f;
             object6.M41 = 0.0f;
-            object6.M42 = maxT + (-6.0f);
+            object6.M42 = maxT - 6.0f;
             object6.M43 = 0.0f;
             object7.M41 = 0.0f;
-            object7.M42 = maxT + (-7.0f);
+            object7.M42 = maxT - 7.0f;
             object7.M43 = 0.0f;
             object8.M41 = 0.0f;
-            object8.M42 = maxT + (-8.0f);
+            object8.M42 = maxT - 8.0f;
             object8.M43 = 0.0f;
 
             textMaterial.AmbientColor = textMaterial.DiffuseColor = new ColorValue(255, 255, 255, 255);
