@@ -535,11 +535,11 @@ namespace DirectPrompt
                 object8.M42 = t8;
                 object8.M43 = 0.0f;
             }
-            // Downward scrolling refills a slot leaving the bottom with the row eight above
+            // Downward scrolling refills a slot leaving the bottom with the row offset (eight) above
             // currentLine, so currentLine keeps meaning the row in the lowest slot. It stops once
-            // currentLine - 8 reaches 0, the first placeholder row. The check t0 != 0 also halts
-            // motion whenever slot 0 sits exactly at y = 0.
-            if (direction == 1 && currentLine - 8 > 0 && t0 != 0)
+            // currentLine - offset reaches 0, the first placeholder row. The check t0 != 0 also
+            // halts motion whenever slot 0 sits exactly at y = 0.
+            if (direction == 1 && currentLine - offset > 0 && t0 != 0)
             {
                 if (t0 <= -4.5)
                 {
