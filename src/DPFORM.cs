@@ -186,16 +186,16 @@ namespace DirectPrompt
             object8.M41 = 0.0f;
             object8.M42 = maxT - 8.0f;
             object8.M43 = 0.0f;
-            int x = 8 * scrollVal;
-            line0 = x;
-            line1 = 1 + x;
-            line2 = 2 + x;
-            line3 = 3 + x;
-            line4 = 4 + x;
-            line5 = 5 + x;
-            line6 = 6 + x;
-            line7 = 7 + x;
-            line8 = 8 + x;
+            int firstRow = 8 * scrollVal;
+            line0 = firstRow;
+            line1 = 1 + firstRow;
+            line2 = 2 + firstRow;
+            line3 = 3 + firstRow;
+            line4 = 4 + firstRow;
+            line5 = 5 + firstRow;
+            line6 = 6 + firstRow;
+            line7 = 7 + firstRow;
+            line8 = 8 + firstRow;
             // This must match the row in the lowest slot, line8, so that updateScene continues
             // from the right row after the jump.
             currentLine = 8 + (8 * scrollVal);
