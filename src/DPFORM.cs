@@ -1301,30 +1301,19 @@ namespace DirectPrompt
 
            
             dev.RenderState.Ambient = Color.Gray;
-            // Meshes from a previous device are released before the splash meshes replace slots 0
-            // to 3. Slots 4 to 8 and the marker are emptied, so Render skips them until rows fill
+            // Meshes from a previous device are released and their slots emptied before the splash
+            // meshes fill slots 0 to 3. Render skips slots 4 to 8 and the marker until rows fill
             // them again.
-            if (mesh3DText0 != null)
-                mesh3DText0.Dispose();
-            if (mesh3DText1 != null)
-                mesh3DText1.Dispose();
-            if(mesh3DText2 != null)
-                mesh3DText2.Dispose();
-            if(mesh3DText3 != null)
-                mesh3DText3.Dispose();
-            if(mesh3DText4 != null)
-                mesh3DText4.Dispose();
-            if(mesh3DText5 != null)
-                mesh3DText5.Dispose();
-            if(mesh3DText6 != null)
-                mesh3DText6.Dispose();
-            if(mesh3DText7 != null)
-                mesh3DText7.Dispose();
-            if(mesh3DText8 != null)
-                mesh3DText8.Dispose();
-            if(triangle != null)
-                triangle.Dispose();
-            mesh3DText4 = mesh3DText5 = mesh3DText6 = mesh3DText7 = mesh3DText8 = triangle = null;
+            releaseMesh(ref mesh3DText0);
+            releaseMesh(ref mesh3DText1);
+            releaseMesh(ref mesh3DText2);
+            releaseMesh(ref mesh3DText3);
+            releaseMesh(ref mesh3DText4);
+            releaseMesh(ref mesh3DText5);
+            releaseMesh(ref mesh3DText6);
+            releaseMesh(ref mesh3DText7);
+            releaseMesh(ref mesh3DText8);
+            releaseMesh(ref triangle);
             
             currentFont = new System.Drawing.Font("Courier New", 10, System.Drawing.FontStyle.Bold);
           
